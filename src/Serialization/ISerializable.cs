@@ -1,0 +1,7 @@
+namespace torneTec.HostCoreServer.Serialization
+{
+    public interface ISerializable
+    {
+        void SetSerializeData(SerializationData data);
+    }
+}
