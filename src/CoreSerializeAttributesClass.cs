@@ -92,7 +92,7 @@ namespace torneTec.HostCoreServer
 			string name = null;
 			if (Index is int)
 			{
-				name = this.Find((int)Index).Current.Name;
+				name = this.Find((int)Index).Current?.Name;
 			}
 			if (Index is string)
 			{

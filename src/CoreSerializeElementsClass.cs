@@ -84,9 +84,9 @@ namespace torneTec.HostCoreServer
 			string name = null;
 			if (Index is int)
 			{
-				// For an out-of-range int, Current is null and reading Name throws
-				// NullReferenceException.
-				name = this.Find((int)Index).Current.Name;
+				// For an out-of-range int, Current is null, which the else below turns into
+				// ArgumentOutOfRangeException.
+				name = this.Find((int)Index).Current?.Name;
 			}
 			if (Index is string)
 			{

@@ -337,6 +337,11 @@ namespace torneTec.HostCoreServer
                 // VT_EMPTY yields null, matching WriteElement's handling of a null Value.
                 return null;
             }
+            else if (varType == VarEnum.VT_NULL)
+            {
+                // Convert.ChangeType can't produce DBNull, which WriteValue writes as VT_NULL.
+                return DBNull.Value;
+            }
 
             // Parses with the current culture, which Read has set to de-DE, so "1,5" reads as 1.5.
             return Convert.ChangeType(p, this.From(varType));

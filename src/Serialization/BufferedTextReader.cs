@@ -170,7 +170,7 @@ namespace torneTec.HostCoreServer.Serialization
 
             int charsRead = 0;
 
-            do
+            while (charsRead < count)
             {
                 int i = this.ReadIntoBuffer();
 
@@ -181,7 +181,6 @@ namespace torneTec.HostCoreServer.Serialization
 
                 buffer[index + charsRead++] = (char)i;
             }
-            while (charsRead < count);
 
             return charsRead;
         }

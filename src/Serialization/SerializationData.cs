@@ -23,7 +23,7 @@ namespace torneTec.HostCoreServer.Serialization
 
         public void SetValue(string id, object value)
         {
-            data.Add(id, value);
+            data[id] = value;
         }
 
         IEnumerator IEnumerable.GetEnumerator()

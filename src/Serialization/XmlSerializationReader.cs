@@ -117,8 +117,9 @@ namespace torneTec.HostCoreServer.Serialization
             {
                 if (xmlReader.IsStartElement("Item"))
                 {
+                    bool empty = xmlReader.IsEmptyElement;
                     parameterValues[i] = ReadValue(parameters[i].ParameterType);
-                        xmlReader.ReadEndElement();
+                        if (!empty) xmlReader.ReadEndElement();
                 }
                 else
                 {
@@ -137,8 +138,9 @@ namespace torneTec.HostCoreServer.Serialization
             {
                 if (xmlReader.IsStartElement())
                 {
+                    bool empty = xmlReader.IsEmptyElement;
                     data.SetValue(xmlReader.Name, ReadValue(null));
-                        xmlReader.ReadEndElement();
+                        if (!empty) xmlReader.ReadEndElement();
                 }
                 else
                 {
@@ -185,8 +187,9 @@ namespace torneTec.HostCoreServer.Serialization
 
                     if (xmlReader.IsStartElement("Value"))
                     {
+                        bool empty = xmlReader.IsEmptyElement;
                         value = ReadValue(keyAndValueTypes[1]);
-                            xmlReader.ReadEndElement();
+                            if (!empty) xmlReader.ReadEndElement();
                     }
                     else
                     {
@@ -258,6 +261,8 @@ namespace torneTec.HostCoreServer.Serialization
             {
                 if (xmlReader.IsStartElement("Item"))
                 {
+                    bool empty = xmlReader.IsEmptyElement;
+
                     if (type.IsArray)
                     {
                         list[i] = ReadValue(itemType);
@@ -267,7 +272,7 @@ namespace torneTec.HostCoreServer.Serialization
                         list.Add(ReadValue(itemType));
                     }
 
-                    xmlReader.ReadEndElement();
+                    if (!empty) xmlReader.ReadEndElement();
                 }
                 else
                 {
@@ -322,7 +327,8 @@ namespace torneTec.HostCoreServer.Serialization
                 type = Type.GetType(typeName);
             }
 
-            if (type == null)
+            // The writer writes a null value as an empty element with no attributes.
+            if (type == null || (xmlReader.IsEmptyElement && !xmlReader.HasAttributes))
             {
                 xmlReader.Read();
                 if (xmlReader.NodeType == XmlNodeType.Text) xmlReader.ReadInnerXml();
@@ -331,7 +337,7 @@ namespace torneTec.HostCoreServer.Serialization
 
             if (type != null)
             {
-                if (type == typeof(object) || type.IsAbstract || type.IsInterface)
+                if (type == typeof(object) || type.IsAbstract || type.IsInterface || (typeName != null && !XmlSerializationUtilities.IsReadable(type)))
                 {
                     throw new XmlException("", null, ((IXmlLineInfo)xmlReader).LineNumber, ((IXmlLineInfo)xmlReader).LinePosition);
                 }
@@ -364,6 +370,11 @@ namespace torneTec.HostCoreServer.Serialization
             if (type.IsEnum)
             {
                 return Enum.Parse(type, xmlReader.ReadString());
+            }
+
+            if (type == typeof(DBNull))
+            {
+                return DBNull.Value;
             }
 
             if (type.GetInterface("IConvertible") != null)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Reflection;
 
 namespace torneTec.HostCoreServer.Serialization
@@ -49,6 +50,31 @@ namespace torneTec.HostCoreServer.Serialization
         internal static bool IsCustomSerializable(Type type)
         {
             return (GetConstructor(type) != null);
+        }
+
+        /// <summary>
+        /// Tells whether a document may name the type, since the reader runs its constructors:
+        /// enums, types that opt in through ISerializable or a SerializeConstructor, and the core
+        /// library's IConvertible and IFormattable types and collections. Arrays and generics need
+        /// the same of their item types; object, abstract types and interfaces are never built
+        /// for items, which then name their own types.
+        /// </summary>
+        internal static bool IsReadable(Type type)
+        {
+            if (type.IsArray)
+                return IsReadable(type.GetElementType());
+
+            foreach (Type argument in type.GetGenericArguments())
+            {
+                if (!IsReadable(argument))
+                    return false;
+            }
+
+            if (type.IsEnum || type.IsAbstract || type.IsInterface || type == typeof(object) || IsCustomSerializable(type) || typeof(ISerializable).IsAssignableFrom(type))
+                return true;
+
+            return type.Assembly == typeof(object).Assembly
+                && (typeof(IConvertible).IsAssignableFrom(type) || typeof(IFormattable).IsAssignableFrom(type) || typeof(IList).IsAssignableFrom(type) || typeof(IDictionary).IsAssignableFrom(type));
         }
     }
 }

@@ -25,6 +25,7 @@ namespace CoreSerializeLib.Tests
             elements.Create("date").Value = date;
             elements.Create("array").Value = new object[] { 1, new object[] { "a", 2 } };
             elements.Create("null").Value = null;
+            elements.Create("dbNull").Value = DBNull.Value;
             string text = writer.CreateStream();
 
             CoreXMLSerializerClass reader = new CoreXMLSerializerClass();
@@ -45,6 +46,7 @@ namespace CoreSerializeLib.Tests
             Assert.Equal(1, array[0]);
             Assert.Equal(new object[] { "a", 2 }, (object[])array[1]);
             Assert.Null(elements.Item("null").Value);
+            Assert.Same(DBNull.Value, elements.Item("dbNull").Value);
 
             CoreXMLSerializerClass textReader = new CoreXMLSerializerClass();
             textReader.Open(CoreSerializeModes.csmTextRead, text);

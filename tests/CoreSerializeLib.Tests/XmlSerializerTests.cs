@@ -45,6 +45,7 @@ namespace CoreSerializeLib.Tests
                 { "date", new DateTime(2026, 12, 13, 19, 24, 37) },
                 { "enum", Shade.Dark },
                 { "null", null },
+                { "dbNull", DBNull.Value },
             };
             ICoreSerializeNode root = new CoreSerializeNodeClass("root");
             root.ClassID = "{ROOT}";
@@ -89,6 +90,9 @@ namespace CoreSerializeLib.Tests
             root.Elements.Create("lists").Value = new List<List<int>> { new List<int> { 1 }, new List<int> { 2, 3 } };
             root.Elements.Create("point").Value = new Point(7, "seven");
             root.Elements.Create("settings").Value = new Settings("s", 2.5);
+            root.Elements.Create("nulls").Value = new List<string> { null, "b" };
+            root.Elements.Create("unnamed").Value = new Settings(null, 2.5);
+            root.Elements.Create("unlabelled").Value = new Point(1, null);
 
             ICoreSerializeNode read = Read(Write(root));
 
@@ -105,16 +109,21 @@ namespace CoreSerializeLib.Tests
             Settings settings = (Settings)read.Elements.Item("settings").Value;
             Assert.Equal("s", settings.Name);
             Assert.Equal(2.5, settings.Size);
+            Assert.Equal(new List<string> { null, "b" }, (List<string>)read.Elements.Item("nulls").Value);
+            Assert.Null(((Settings)read.Elements.Item("unnamed").Value).Name);
+            Assert.Null(((Point)read.Elements.Item("unlabelled").Value).Label);
         }
 
         [Fact]
-        public void MissingSerializeMemberAndObjectTypeThrow()
+        public void MissingSerializeMemberAndUnreadableTypesThrow()
         {
             ICoreSerializeNode root = new CoreSerializeNodeClass("root");
             root.Elements.Create("bad").Value = new Unserializable(1);
 
             Assert.Throws<Exception>(() => Write(root));
             Assert.Throws<XmlException>(() => Read(Document("2", "System.Object", "x")));
+            Assert.Throws<XmlException>(() => Read(Document("2", "System.Text.StringBuilder", "x")));
+            Assert.Throws<XmlException>(() => Read(Document("2", "System.Collections.Generic.List`1[[System.Text.StringBuilder]]", "")));
         }
 
         [Fact]
