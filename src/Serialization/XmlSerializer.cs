@@ -18,7 +18,7 @@ namespace torneTec.HostCoreServer.Serialization
                 CoreXMLSerializerClass oldSerializer = new CoreXMLSerializerClass();
 
                 oldSerializer.ConsumeStream(bufferedTextReader);
-                return (ICoreSerializeNode)oldSerializer.RootNode;
+                return oldSerializer.RootNode;
             }
 
             using (XmlSerializationReader xmlSerializationReader = new XmlSerializationReader(bufferedTextReader))
