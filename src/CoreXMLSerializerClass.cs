@@ -320,16 +320,16 @@ namespace torneTec.HostCoreServer
         /// INF, -INF and NaN match the text WriteValue writes for doubles; other doubles parse
         /// through the de-DE culture set in Read.
         /// </summary>
-        object ReadValue(string p, VarEnum varType)
+        object ReadValue(string text, VarEnum varType)
         {
             // special case for doubles
             if (varType == VarEnum.VT_R8)
             {
-                if (p == "INF")
+                if (text == "INF")
                     return Double.PositiveInfinity;
-                if (p == "-INF")
+                if (text == "-INF")
                     return Double.NegativeInfinity;
-                if (p == "NaN")
+                if (text == "NaN")
                     return Double.NaN;
             }
             else if (varType == VarEnum.VT_EMPTY)
@@ -344,7 +344,7 @@ namespace torneTec.HostCoreServer
             }
 
             // Parses with the current culture, which Read has set to de-DE, so "1,5" reads as 1.5.
-            return Convert.ChangeType(p, this.From(varType));
+            return Convert.ChangeType(text, this.From(varType));
         }
 
         delegate void Save(XmlDocument doc);
