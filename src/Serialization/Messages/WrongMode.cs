@@ -8,8 +8,8 @@ namespace torneTec.HostCoreServer.Serialization.Messages
         /// <summary>
 		/// Creates a message object.
         /// </summary>
-		/// <param name="param1">Not translated.</param>
-        public WrongMode(string param1)
+		/// <param name="Mode">Not translated.</param>
+        public WrongMode(string Mode)
             : base(Severity.SV_WARNING)
         {
             this.ModuleName = "Serialization";
@@ -17,7 +17,7 @@ namespace torneTec.HostCoreServer.Serialization.Messages
             this.SubModuleNumber = 4;
             this.MessageCode = 2;
             this.DialogFormat = DialogFormat.Both;
-            this.AddParameter(param1); //0
+            this.AddParameter(Mode); //0
         } 
     }
 }
