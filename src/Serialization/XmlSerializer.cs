@@ -9,7 +9,7 @@ namespace torneTec.HostCoreServer.Serialization
             BufferedTextReader bufferedTextReader = new BufferedTextReader(reader);
 
             char[] xmlHeader = new char[256];
-            bufferedTextReader.ReadIntoBuffer(xmlHeader, 0, 256);
+            bufferedTextReader.ReadIntoBuffer(xmlHeader, 0, xmlHeader.Length);
 
             string headerString = new string(xmlHeader);
             if (-1 == headerString.IndexOf("<Document"))
