@@ -1,4 +1,3 @@
-#pragma warning disable 169, 219, 414
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,3 @@
-#pragma warning disable 169, 219, 414
-
 namespace torneTec.HostCoreServer
 {
     public class CoreSerializeElementClass : ICoreSerializeElement
